@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine, which does not run here and is not rebuilt: only the members that
 // src/ and the example call, with Unity's rules for messages, coroutines and the frame's order.
-// Host.Frame and Host.Quit are not Unity API: they play the engine's part.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -188,7 +187,7 @@ namespace UnityEngine {
     public static class Application {
         public static int loadedLevel = -1;
 
-        // Unity unloads the open scene; the next scene's objects are built by the host.
+        // Unity unloads the open scene.
         public static void LoadLevel (int index) {
             loadedLevel = index;
             GameObject.scene.Clear ();
@@ -228,7 +227,7 @@ namespace UnityEngine {
         }
     }
 
-    // The host's part: frames, coroutines and messages, which Unity's player runs.
+    // Not Unity API: the host's part, frames and messages, that Unity's player plays.
     public static class Host {
         internal static List<(IEnumerator body, int frame, float until)> routines = new List<(IEnumerator, int, float)> ();
         static int frame;
