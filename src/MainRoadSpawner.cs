@@ -158,8 +158,8 @@ public class MainRoadSpawner : MonoBehaviour {
     // Update is called once per frame
     void Update () {
         // Returns to the pool only when the animation has finished and the game has started, which
-        // keeps idle segments in the menu visible.
-        if (gameObject.GetComponent<Animation> ().isPlaying == false) {
+        // keeps idle segments in the menu visible; the reference segment never does.
+        if (gameObject.GetComponent<Animation> ().isPlaying == false && gameObject.tag != "ReferencePrefab") {
             if (PlayerPrefs.GetInt ("started") == 1) {
                 gameObject.SetActive (false);
                 gameObject.transform.parent = parts;

@@ -49,12 +49,11 @@ public class MoveCamToObject : MonoBehaviour {
         while (elapsedTime < time) {
             print (startingPos + "/" + newPosition);
             Camera.main.transform.position = Vector3.Lerp (startingPos, newPosition, (elapsedTime / time));
-            // Uses the fixed step rather than the frame time, so the pan length depends on frame
-            // rate.
-            elapsedTime += Time.fixedDeltaTime;
+            elapsedTime += Time.deltaTime;
 
             yield return null;
         }
+        Camera.main.transform.position = newPosition;
 
     }
     public void OnLeftClick () {

@@ -148,7 +148,7 @@ namespace UnityEngine {
 
     public static class Time {
         public static float time;
-        public static float fixedDeltaTime = 0.02f;
+        public static float deltaTime = 0.02f;
     }
 
     public static class Random {
@@ -252,11 +252,11 @@ namespace UnityEngine {
             return GameObject.scene.ToArray ().SelectMany (o => o.components.OfType<MonoBehaviour> ());
         }
 
-        // One frame of Time.fixedDeltaTime, in Unity's order: Start and Update, then coroutines,
+        // One frame of Time.deltaTime, in Unity's order: Start and Update, then coroutines,
         // then the animation step.
         public static void Frame () {
             frame++;
-            Time.time += Time.fixedDeltaTime;
+            Time.time += Time.deltaTime;
             foreach (MonoBehaviour script in Scripts ()) {
                 if (script.gameObject.activeSelf && script.enabled) {
                     if (!script.started) {

@@ -58,11 +58,13 @@ public class GameTests {
     public void SegmentGoesBackToThePoolAfterItsClipsOnlyOnceTheGameHasStarted () {
         MainRoadSpawner[] road = Program.BuildRoad ();
         Transform parts = road[1].parts;
+        road[0].enabled = true;
         Program.Play (6);
         Assert.True (Shown (road[1]));
         road[1].StartGame ();
         Program.Play (5.1f);
         Assert.False (Shown (road[1]));
+        Assert.True (Shown (road[0]));
         Assert.Same (road[1].transform, parts.GetChild (road.Count (s => s.transform.parent == parts) - 1));
     }
 
@@ -80,7 +82,7 @@ public class GameTests {
         MoveCamToObject garage = Program.BuildGarage ();
         Program.Play (0.25f);
         Assert.Equal (new[] { 1, 1, 2, 1 }, new[] { 1, 2, 3, 4 }.Select (i => PlayerPrefs.GetInt ("is" + i + "locked")));
-        Assert.Equal (20, Camera.main.transform.position.x, 2);
+        Assert.Equal (20, Camera.main.transform.position.x);
         Assert.Equal ("Car 2", garage.text.text);
         Assert.Equal (2, PlayerPrefs.GetInt ("selectedCar"));
     }
