@@ -46,17 +46,15 @@ public class MainRoadSpawner : MonoBehaviour {
             foreach (GameObject c in builds1) {
                 c.SetActive (false);
             }
-            // Range(0, 7) gives 0..6, so a building appears only when r is below the array length;
-            // with 3 buildings that is 3 in 7.
-            int r = UnityEngine.Random.Range (0, 7);
-            if (r < builds1.Length) {
+            // Range(0, 7) gives 0..6, so a building appears only when the roll is below the array
+            // length; with 3 buildings that is 3 in 7.
+            if (UnityEngine.Random.Range (0, 7) < builds1.Length) {
                 builds1[UnityEngine.Random.Range (0, builds1.Length)].SetActive (true);
             }
             foreach (GameObject c in builds2) {
                 c.SetActive (false);
             }
-            int ra = UnityEngine.Random.Range (0, 7);
-            if (ra < builds2.Length) {
+            if (UnityEngine.Random.Range (0, 7) < builds2.Length) {
                 builds2[UnityEngine.Random.Range (0, builds2.Length)].SetActive (true);
             }
             foreach (GameObject c in cars) {
