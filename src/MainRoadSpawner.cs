@@ -67,14 +67,14 @@ public class MainRoadSpawner : MonoBehaviour {
                 c.SetActive (false);
             }
             // Picks a lane 0..3; cars and coins need at least 4 entries.
-            int random = UnityEngine.Random.Range (0, 4);
-            switch (random) {
+            int lane = UnityEngine.Random.Range (0, 4);
+            switch (lane) {
 
                 case 0:
 
                     // Each lane has its own x range, and the coin in the car's own lane is never
                     // enabled, so a coin never sits on the car.
-                    cars[random].transform.localPosition = new Vector3 (UnityEngine.Random.Range (5f, 7.2f), 0, 0);
+                    cars[lane].transform.localPosition = new Vector3 (UnityEngine.Random.Range (5f, 7.2f), 0, 0);
                     // Range(0, 4) == 2 gives each other coin a 1 in 4 chance.
                     if (UnityEngine.Random.Range (0, 4) == 2) {
                         coins[1].SetActive (true);
@@ -90,7 +90,7 @@ public class MainRoadSpawner : MonoBehaviour {
                     }
                     break;
                 case 1:
-                    cars[random].transform.localPosition = new Vector3 (UnityEngine.Random.Range (8.2f, 11.1f), 0, 0);
+                    cars[lane].transform.localPosition = new Vector3 (UnityEngine.Random.Range (8.2f, 11.1f), 0, 0);
                     if (UnityEngine.Random.Range (0, 4) == 2) {
                         coins[0].SetActive (true);
 
@@ -105,7 +105,7 @@ public class MainRoadSpawner : MonoBehaviour {
                     }
                     break;
                 case 2:
-                    cars[random].transform.localPosition = new Vector3 (UnityEngine.Random.Range (11.2f, 14.3f), 0, 0);
+                    cars[lane].transform.localPosition = new Vector3 (UnityEngine.Random.Range (11.2f, 14.3f), 0, 0);
                     if (UnityEngine.Random.Range (0, 4) == 2) {
                         coins[0].SetActive (true);
 
@@ -120,7 +120,7 @@ public class MainRoadSpawner : MonoBehaviour {
                     }
                     break;
                 case 3:
-                    cars[random].transform.localPosition = new Vector3 (UnityEngine.Random.Range (14.2f, 16.5f), 0, 0);
+                    cars[lane].transform.localPosition = new Vector3 (UnityEngine.Random.Range (14.2f, 16.5f), 0, 0);
                     if (UnityEngine.Random.Range (0, 4) == 2) {
                         coins[0].SetActive (true);
 
@@ -140,14 +140,14 @@ public class MainRoadSpawner : MonoBehaviour {
                 powerUps[UnityEngine.Random.Range (0, 3)].SetActive (true);
             }
 
-            cars[random].transform.localRotation = roadPart.GetComponent<MainRoadSpawner> ().cars[random].transform.localRotation;
+            cars[lane].transform.localRotation = roadPart.GetComponent<MainRoadSpawner> ().cars[lane].transform.localRotation;
             // Kinematic with a large mass, so the car is not moved by physics until other code
             // changes it.
-            cars[random].GetComponent<Rigidbody> ().isKinematic = true;
+            cars[lane].GetComponent<Rigidbody> ().isKinematic = true;
 
-            cars[random].GetComponent<Rigidbody> ().mass = 100;
+            cars[lane].GetComponent<Rigidbody> ().mass = 100;
 
-            cars[random].SetActive (true);
+            cars[lane].SetActive (true);
 
         }
 
